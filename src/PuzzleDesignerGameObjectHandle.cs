@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Declares no fields or logic.
+/// </summary>
+public class PuzzleDesignerGameObjectHandle : MonoBehaviour
+{
+    
+}
