@@ -224,7 +224,7 @@ public class BaseBreakableObject : RestorableGameObject {
             // Play bounce fx
             if (audioPlaylistBounce != null) {
                 float soundThreshold = 0.25f;
-                float playLerp = Mathf.Clamp01((impactVelocityMultiplier - soundThreshold) / (impactVelocityThreshold - soundThreshold));
+                float playLerp = Mathf.Clamp01((impactVelocityMultiplier * contactVelocityLength - soundThreshold) / (impactVelocityThreshold - soundThreshold));
                 if (playLerp > 0)
                     audioPlaylistBounce.PlayRandomClip(Mathf.Lerp(0.15f, 0.65f, playLerp));
             }

@@ -30,9 +30,9 @@ public class PuzzleDesignerKeyVisCam : MonoBehaviour
         Vector3 right = transform.right;
         right.y = 0;
         right.Normalize();
-        // Its length is the cosine of the tilt, so at 60 degrees Space and Z move at half speed.
+        // Normalized, so Space and Z move at full speed at any tilt short of straight down.
         Vector3 vertical = Vector3.Project(transform.up, Vector3.up);
-        right.Normalize();
+        vertical.Normalize();
 
         var speedPer = 1f;
         if (Input.GetKey(KeyCode.V))

@@ -290,6 +290,7 @@ public class RadialCueAngleInput : GameEventListener, ITransitionEventListener
 
     private void SnapAngleValue()
     {
+        Angle = (Angle % 360f + 360f) % 360f;
     }
 
     private void LookAtCenter()

@@ -17,7 +17,7 @@ public class Serializer : MonoBehaviour
 	[ContextMenu("LoadWorldState test")]
 	public void LoadWorldStateTest ()
 	{
-		StartCoroutine (HandleLoadByXML (Application.dataPath + "/Core/Resources/Puzzles/XML/Foo.xml"));
+		StartCoroutine (HandleLoadByXML (File.ReadAllText (Application.dataPath + "/Core/Resources/Puzzles/XML/Foo.xml")));
 	}
 
 

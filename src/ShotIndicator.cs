@@ -244,8 +244,9 @@ public class ShotIndicator : MonoBehaviour, ITransitionEventListener
                     lineSecondaryConnect.sizeDelta = new Vector2(Mathf.Lerp(powerMinWidth, powerMaxWidth, Power), 1f / parentCanvasRect.localScale.x);
                 }
 
-                // HasSecondBallContact is not reset on this path and keeps its last value.
+                // No second ball is shown, so its contact value is reset.
                 lineSecondaryReflectCue.position = farAway;
+                HasSecondBallContact = -1f;
                 circleSecondaryHit.position = farAway;
             }
         }

@@ -52,7 +52,7 @@ public class SimpleBillartPhysics : MonoBehaviour {
                 if (hit != null) {
                     // Head-on (angle 0) gives 0.05, so fact becomes 0.95 and 95% of the damped
                     // speed goes to the other ball.
-                    float fact = bounce + Mathf.Clamp01(Vector3.Angle(-collVector, coll.normal) / 90.0f) / (1 - bounce);
+                    float fact = bounce + Mathf.Clamp01(Vector3.Angle(-collVector, coll.normal) / 90.0f) * (1 - bounce);
                     fact = 1.0f - fact;
 
                     Rigidbody otherBody = hit.GetRigidBody();

@@ -1,0 +1,11 @@
+// Stand-in for UnityEngine.ForceMode: how Rigidbody.AddForce/AddTorque turn a vector into a velocity change.
+namespace UnityEngine
+{
+    public enum ForceMode
+    {
+        Force = 0,
+        Impulse = 1,
+        VelocityChange = 2,
+        Acceleration = 5
+    }
+}
