@@ -14,21 +14,15 @@ public class CueController : MonoBehaviour
     [SerializeField]
     private float maxPullBack = 0.25f;
 
-    private Transform cueBall;
-
     private void LateUpdate()
     {
+        GameObject cueBall = GameObject.FindGameObjectWithTag("CueBall");
         if (cueBall == null)
         {
-            GameObject ball = GameObject.FindGameObjectWithTag("CueBall");
-            if (ball == null)
-            {
-                return;
-            }
-            cueBall = ball.transform;
+            return;
         }
         Quaternion rotation = Quaternion.Euler(0f, Angle, 0f);
         transform.rotation = rotation;
-        transform.position = cueBall.position - rotation * Vector3.forward * (tipDistance + Power * maxPullBack);
+        transform.position = cueBall.transform.position - rotation * Vector3.forward * (tipDistance + Power * maxPullBack);
     }
 }

@@ -7,20 +7,14 @@ public class CuePlacementController : MonoBehaviour
 {
     public float Angle;
 
-    private Transform cueBall;
-
     private void LateUpdate()
     {
+        GameObject cueBall = GameObject.FindGameObjectWithTag("CueBall");
         if (cueBall == null)
         {
-            GameObject ball = GameObject.FindGameObjectWithTag("CueBall");
-            if (ball == null)
-            {
-                return;
-            }
-            cueBall = ball.transform;
+            return;
         }
-        transform.position = cueBall.position;
+        transform.position = cueBall.transform.position;
         transform.rotation = Quaternion.Euler(0f, Angle, 0f);
     }
 }
