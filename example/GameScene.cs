@@ -12,6 +12,7 @@ public class GameScene
     public const float TableY = 0.7935f;
     public const int BallLayer = 0;
     public const int TriggerLayer = 2;
+    public const int TeleporterLayer = 3;
 
     public PuzzleSerializedObject Puzzle;
     public GameStateManager StateManager;
@@ -120,6 +121,7 @@ public class GameScene
             GameObject prefab = new GameObject(type.ToString());
             prefab.SetActive(false);
             prefab.AddComponent<AudioSource>();
+            prefab.AddComponent<Rigidbody>().isKinematic = true;
             DynamicObject_Teleporter teleporter = prefab.AddComponent<DynamicObject_Teleporter>();
             teleporter.resourceType = type;
             EngineHost.SetField(teleporter, "mask", (LayerMask)(1 << BallLayer));
@@ -128,7 +130,7 @@ public class GameScene
             particles.AddComponent<ParticleSystem>();
             EngineHost.SetField(teleporter, "spawnParticlesGO", particles);
             GameObject trigger = Node("Trigger", prefab.transform);
-            trigger.layer = TriggerLayer;
+            trigger.layer = TeleporterLayer;
             CapsuleCollider capsule = trigger.AddComponent<CapsuleCollider>();
             capsule.radius = 0.05f;
             capsule.height = 0.3f;
@@ -166,7 +168,7 @@ public class GameScene
             }
             EngineHost.SetField(indicator, part, rect);
         }
-        EngineHost.SetField(indicator, "layerMask", (LayerMask)((1 << BallLayer) | (1 << TriggerLayer)));
+        EngineHost.SetField(indicator, "layerMask", (LayerMask)((1 << BallLayer) | (1 << TeleporterLayer)));
         return indicator;
     }
 
