@@ -58,8 +58,6 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
 
-        public Texture mainTexture { get; set; }
-
         public Vector2 mainTextureScale { get; set; } = new Vector2(1f, 1f);
 
         public void SetVector(string name, Vector4 vector)
@@ -104,11 +102,6 @@ namespace UnityEngine
         public void Stop()
         {
             isPlaying = false;
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
-        {
-            isPlaying = true;
         }
     }
 

@@ -90,11 +90,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled
-        {
-            get { return enabledField && go.activeInHierarchy; }
-        }
     }
 
     /// <summary>

@@ -18,16 +18,6 @@ namespace UnityEngine
             return keys.Contains(key);
         }
 
-        public static bool GetMouseButton(int button)
-        {
-            return mouseHeld[button];
-        }
-
-        public static bool GetMouseButtonDown(int button)
-        {
-            return mouseDown[button];
-        }
-
         public static bool GetMouseButtonUp(int button)
         {
             return mouseUp[button];

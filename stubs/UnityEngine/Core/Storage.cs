@@ -18,11 +18,6 @@ namespace UnityEngine
             ints[key] = value;
         }
 
-        public static bool HasKey(string key)
-        {
-            return ints.ContainsKey(key);
-        }
-
         public static void DeleteKey(string key)
         {
             ints.Remove(key);

@@ -36,24 +36,6 @@ namespace UnityEngine
 
         public int length => keyList.Count;
 
-        /// <summary>Adds a key with smooth tangents; -1 if a key already sits at that time.</summary>
-        public int AddKey(float time, float value)
-        {
-            int index = keyList.FindIndex(k => k.time >= time);
-            if (index >= 0 && keyList[index].time == time)
-            {
-                return -1;
-            }
-            index = index < 0 ? keyList.Count : index;
-            keyList.Insert(index, new Keyframe(time, value));
-            float SlopeTo(int other) => (keyList[other].value - value) / (keyList[other].time - time);
-            int last = keyList.Count - 1;
-            float slope = last == 0 ? 0f : index == 0 ? SlopeTo(1) : index == last ? SlopeTo(last - 1)
-                : 0.5f * (SlopeTo(index - 1) + SlopeTo(index + 1));
-            keyList[index] = new Keyframe(time, value, slope, slope);
-            return index;
-        }
-
         public float Evaluate(float time)
         {
             int count = keyList.Count;

@@ -32,11 +32,5 @@ namespace UnityEngine
 
         /// <summary>Index of the named layer, or -1.</summary>
         public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(Names, layerName);
-
-        /// <summary>Name of the layer, or "" when out of range or unnamed.</summary>
-        public static string LayerToName(int layer) => layer >= 0 && layer < Names.Length ? Names[layer] : "";
-
-        public static int GetMask(params string[] layerNames) =>
-            layerNames.Select(NameToLayer).Where(layer => layer >= 0).Aggregate(0, (mask, layer) => mask | 1 << layer);
     }
 }

@@ -118,12 +118,6 @@ namespace UnityEngine
             return dot > 1f - 1e-6f ? 0f : (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
         }
 
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float angle = Angle(from, to);
-            return angle == 0f ? to : SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
-        }
-
         /// <summary>Normalised linear blend along the shorter way round.</summary>
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
         {

@@ -24,7 +24,5 @@ namespace UnityEngine
 
         /// <summary>One contact while touching; none on exit.</summary>
         public ContactPoint[] contacts { get; }
-
-        public int contactCount => contacts.Length;
     }
 }

@@ -38,20 +38,10 @@ namespace UnityEngine
             set => transform.position = value;
         }
 
-        public void MovePosition(Vector3 position)
-        {
-            transform.position = position;
-        }
-
         /// <summary>Stops the body moving until a velocity is set or a force added; the velocities are kept.</summary>
         public void Sleep()
         {
             sleeping = true;
-        }
-
-        public bool IsSleeping()
-        {
-            return sleeping;
         }
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-
     public delegate void UnityAction<T0>(T0 arg0);
 
     /// <summary>Listener list shared by the events; Invoke calls a snapshot, and listener exceptions propagate.</summary>
@@ -13,38 +11,6 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         internal readonly List<Delegate> listeners = new List<Delegate>();
-
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
-        }
-
-        internal void Remove(Delegate call)
-        {
-            listeners.RemoveAll(l => l.Equals(call));
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent : UnityEventBase
-    {
-        public void AddListener(UnityAction call)
-        {
-            listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            Remove(call);
-        }
-
-        public void Invoke()
-        {
-            foreach (UnityAction call in listeners.ToArray())
-            {
-                call();
-            }
-        }
     }
 
     /// <summary>An event with one argument; not abstract here, so `class FloatEvent : UnityEvent&lt;float&gt; {}` works.</summary>
@@ -54,11 +20,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            Remove(call);
         }
 
         public void Invoke(T0 arg0)
