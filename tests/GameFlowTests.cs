@@ -31,9 +31,14 @@ public class GameFlowTests : TestScene, IDisposable
         GameScene s = GameScene.Build();
         var stray = (GameObject)Object.Instantiate(Resources.LoadAll("Prefabs/DynamicObject_TeleportBlue", typeof(GameObject))[0]);
         s.CueBall.position = new Vector3(0.3f, Y, 0.3f);
+        s.PoolBall.GetComponent<RestorableGameObject>().UniqueID = -1;
+        InitializeRecorder second = new GameObject("Second").AddComponent<InitializeRecorder>();
+        second.UniqueID = 2;
         EngineHost.RunSeconds(1f);
 
         Assert.True(stray == null);
+        Assert.Equal(1, second.Initialized);
+        Assert.True(Vector3.Distance(new Vector3(0.02f, Y, 0.2f), second.transform.position) < 1e-4f);
         DynamicObject_Teleporter[] teleporters = Object.FindObjectsOfType<DynamicObject_Teleporter>();
         Assert.Equal(2, teleporters.Length);
         DynamicObject_Teleporter red = Array.Find(teleporters, t => t.resourceType == WorldObjectType.DynamicObject_TeleportRed);
@@ -420,6 +425,17 @@ public class GameFlowTests : TestScene, IDisposable
         if (type != LogType.Log)
         {
             logs.Add(type + ": " + condition);
+        }
+    }
+
+    /// <summary>A scene object that counts the Serializer's Initialize calls.</summary>
+    private class InitializeRecorder : BaseSavableWorldObject
+    {
+        public int Initialized;
+
+        public override void Initialize()
+        {
+            Initialized++;
         }
     }
 }
