@@ -114,8 +114,6 @@ namespace UnityEngine
 
         public bool isPlaying { get; private set; }
 
-        public int particleCount { get; private set; }
-
         public void Play()
         {
             isPlaying = true;
@@ -126,9 +124,11 @@ namespace UnityEngine
             isPlaying = false;
         }
 
+        /// <summary>
+        /// Nothing to clear: no particles are simulated.
+        /// </summary>
         public void Clear()
         {
-            particleCount = 0;
         }
     }
 

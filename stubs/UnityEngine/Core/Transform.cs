@@ -144,8 +144,6 @@ namespace UnityEngine
 
         public Vector2 anchorMax { get; set; }
 
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-
         public Vector2 anchoredPosition
         {
             get { return new Vector2(localPos.x, localPos.y); }

@@ -34,8 +34,6 @@ namespace UnityEngine
             }
         }
 
-        public int length => keyList.Count;
-
         public float Evaluate(float time)
         {
             int count = keyList.Count;
