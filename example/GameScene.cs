@@ -56,7 +56,7 @@ public class GameScene
         EngineHost.SetField(cam.GetComponent<CameraShakeFX>(), "powerIncrementCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
 
         s.CueBall = Ball("CueBall", root, new Vector3(0f, TableY, -0.4f), 1, true);
-        s.PoolBall = Ball("PoolBall", root, new Vector3(0.02f, TableY, 0.2f), 2, false);
+        s.PoolBall = Ball("PoolBall", root, new Vector3(0.22f, TableY, 0.2f), 2, false);
         s.CueBall.gameObject.AddComponent<CueballExitAreaPenaltyTrigger>();
 
         GameObject pocket = Node("Pocket", root, new Vector3(0.04f, TableY, 0.75f));
@@ -77,7 +77,6 @@ public class GameScene
         game.AddComponent<GameTimeManager>();
         s.StateManager = game.AddComponent<GameStateManager>();
         s.Cue = Node("Cue", root).AddComponent<CueController>();
-        s.Cue.Angle = 20f;
         CuePlacementController placement = Node("CuePlacement", root).AddComponent<CuePlacementController>();
         ShootCueBallController shoot = game.AddComponent<ShootCueBallController>();
         EngineHost.SetField(shoot, "cueController", s.Cue);

@@ -18,19 +18,21 @@ public static class Program
             TranscriptListener.Print("loaded " + loaded.name + " id " + loaded.UniqueID + " " + loaded.resourceType + " at " + loaded.transform.position);
         }
 
-        // Drag around the cue ball on screen until the shot preview hits the pool ball.
+        // Drag around the cue ball on screen, turning the cue toward the pool ball, until the shot preview hits it.
         Vector3 ball = scene.Camera.WorldToScreenPoint(scene.CueBall.position);
+        Vector3 toPoolBall = scene.PoolBall.position - scene.CueBall.position;
+        float target = Mathf.Atan2(toPoolBall.x, toPoolBall.z) * Mathf.Rad2Deg;
         float mouseAngle = 0f;
         float step = 3f;
         Mouse(ball, mouseAngle);
         scene.Aim.BeginDrag();
         for (int i = 0; i < 240 && scene.Indicator.HasFirstBallContact == -1f; i++)
         {
-            float before = Mathf.Abs(Mathf.DeltaAngle(scene.Aim.Angle, 0f));
+            float before = Mathf.Abs(Mathf.DeltaAngle(scene.Aim.Angle, target));
             mouseAngle += step;
             Mouse(ball, mouseAngle);
             scene.Aim.Drag();
-            step = Mathf.Abs(Mathf.DeltaAngle(scene.Aim.Angle, 0f)) > before ? -step : step;
+            step = Mathf.Abs(Mathf.DeltaAngle(scene.Aim.Angle, target)) > before ? -step : step;
         }
         scene.Aim.EndDrag();
         EngineHost.RunFrames(1);

@@ -10,7 +10,9 @@ public class BasePenaltyTrigger : GameEventListener
 
     private bool isPlayMode;
 
-    /// <summary>Shows whether the penalty is active; subclasses draw it.</summary>
+    /// <summary>
+    /// Shows whether the penalty is active; subclasses draw it.
+    /// </summary>
     public virtual void UpdateHighlightVisual()
     {
     }

@@ -12,7 +12,9 @@ public class BasePopupWindow : MonoBehaviour
         Show(false);
     }
 
-    /// <summary>Shows the popup; withLoadingText also shows its loading text.</summary>
+    /// <summary>
+    /// Shows the popup; withLoadingText also shows its loading text.
+    /// </summary>
     public void Show(bool withLoadingText)
     {
         if (loadingText != null)

@@ -5,7 +5,9 @@ using UnityEngine;
 /// </summary>
 public class BaseSavableWorldObject : GameEventListener
 {
-    /// <summary>Scene-wide id; -1 when unset.</summary>
+    /// <summary>
+    /// Scene-wide id; -1 when unset.
+    /// </summary>
     public int UniqueID = -1;
     public WorldObjectType resourceType;
 
@@ -30,7 +32,9 @@ public class BaseSavableWorldObject : GameEventListener
         t.localScale = data.scale;
     }
 
-    /// <summary>Run by the Serializer once every loaded object is restored.</summary>
+    /// <summary>
+    /// Run by the Serializer once every loaded object is restored.
+    /// </summary>
     public virtual void Initialize()
     {
     }

@@ -7,14 +7,14 @@ using UnityEngine;
 /// </summary>
 public class CameraFocusController : MonoBehaviour
 {
-    /// <summary>Default looks at the object from the cue side; Inversed from the opposite side.</summary>
+    /// <summary>
+    /// Inversed looks at the object from the side away from the cue ball.
+    /// </summary>
     public enum CameraYawType
     {
-        Default,
         Inversed
     }
 
-    [SerializeField] private Camera cam;
     [SerializeField] private Vector3 tableCenter = new Vector3(0f, 0.8f, 0f);
     [SerializeField] private float topDownHeight = 2.5f;
     [SerializeField] private float perspectiveTilt = 30f;
@@ -28,21 +28,23 @@ public class CameraFocusController : MonoBehaviour
     private CameraYawType focusYaw;
     private float baseFov;
     // The pose reached so far, the tween's start and its goal; blend runs from 0 to 1.
-    private Vector3 basePosition, fromPosition, toPosition;
-    private Quaternion baseRotation, fromRotation, toRotation;
+    private Vector3 basePosition;
+    private Vector3 fromPosition;
+    private Vector3 toPosition;
+    private Quaternion baseRotation;
+    private Quaternion fromRotation;
+    private Quaternion toRotation;
     private float blend = 1f;
 
     private void Start()
     {
-        if (cam == null)
-        {
-            cam = Camera.main;
-        }
-        baseFov = cam.fieldOfView;
+        baseFov = Camera.main.fieldOfView;
         ResetTopDown(IsTopdownPerp, false);
     }
 
-    /// <summary>Goes to the top-down view, tilted when perspective.</summary>
+    /// <summary>
+    /// Goes to the top-down view, tilted when perspective.
+    /// </summary>
     public void ResetTopDown(bool perspective, bool animate)
     {
         IsTopdownPerp = perspective;
@@ -50,7 +52,9 @@ public class CameraFocusController : MonoBehaviour
         MoveTo(tableCenter, perspective ? 90f - perspectiveTilt : 90f, 0f, topDownHeight, animate);
     }
 
-    /// <summary>Focuses the next world object (ordered by UniqueID, then name); instant skips the tween.</summary>
+    /// <summary>
+    /// Focuses the next world object (ordered by UniqueID, then name); instant skips the tween.
+    /// </summary>
     public void FocusNextObject(bool instant, CameraYawType yawType)
     {
         focusYaw = yawType;
@@ -69,7 +73,10 @@ public class CameraFocusController : MonoBehaviour
         {
             return;
         }
-        System.Array.Sort(objects, (a, b) => a.UniqueID != b.UniqueID ? a.UniqueID.CompareTo(b.UniqueID) : string.CompareOrdinal(a.name, b.name));
+        System.Array.Sort(objects, (a, b) =>
+        {
+            return a.UniqueID != b.UniqueID ? a.UniqueID.CompareTo(b.UniqueID) : string.CompareOrdinal(a.name, b.name);
+        });
         focusIndex = (index % objects.Length + objects.Length) % objects.Length;
         Vector3 target = objects[focusIndex].transform.position;
         // Looks along the cue ball to object direction, or against it when inversed.
@@ -102,6 +109,7 @@ public class CameraFocusController : MonoBehaviour
         Vector3 position = basePosition;
         Quaternion rotation = baseRotation;
         float fov = baseFov;
+        Camera cam = Camera.main;
         // The handlers read the camera's axes, so it faces the base rotation first.
         cam.transform.rotation = rotation;
         foreach (BaseCameraFXHandler handler in FindObjectsOfType<BaseCameraFXHandler>())

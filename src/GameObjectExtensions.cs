@@ -5,7 +5,9 @@ using UnityEngine;
 /// </summary>
 public static class GameObjectExtensions
 {
-    /// <summary>Sets the layer of the object and every descendant.</summary>
+    /// <summary>
+    /// Sets the layer of the object and every descendant.
+    /// </summary>
     public static void SetLayerRecursive(this GameObject go, int layer)
     {
         go.layer = layer;

@@ -100,8 +100,9 @@ public class GameStateManager : GameEventListener, ITransitionEventListener
 
     public override void NotifyWorldEvent(GameWorldEventType type, MonoBehaviour sender, GameObject interactor, object args)
     {
-        if (type == GameWorldEventType.PickupCollected && args is PickupWorldObject.Type star && puzzle != null)
+        if (type == GameWorldEventType.PickupCollected && args is PickupWorldObject.Type && puzzle != null)
         {
+            PickupWorldObject.Type star = (PickupWorldObject.Type)args;
             PickupWorldObject pickup = sender as PickupWorldObject;
             if (pickup != null)
             {

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// A world object that keeps its local pose at each round start (SaveState) and puts it back on
-/// rewind (RestoreState).
+/// A world object that keeps its local pose, and its body's kinematic and gravity settings, at each round start
+/// (SaveState) and puts them back on rewind (RestoreState), its body at rest.
 /// </summary>
 public class RestorableGameObject : BaseSavableWorldObject
 {
@@ -11,6 +11,8 @@ public class RestorableGameObject : BaseSavableWorldObject
     private Vector3 savedPosition;
     private Quaternion savedRotation = Quaternion.identity;
     private Vector3 savedScale = Vector3.one;
+    private bool savedIsKinematic;
+    private bool savedUseGravity = true;
 
     protected virtual void Start()
     {
@@ -22,6 +24,12 @@ public class RestorableGameObject : BaseSavableWorldObject
         savedPosition = transform.localPosition;
         savedRotation = transform.localRotation;
         savedScale = transform.localScale;
+        Rigidbody body = GetComponent<Rigidbody>();
+        if (body != null)
+        {
+            savedIsKinematic = body.isKinematic;
+            savedUseGravity = body.useGravity;
+        }
     }
 
     public virtual void RestoreState()
@@ -29,5 +37,13 @@ public class RestorableGameObject : BaseSavableWorldObject
         transform.localPosition = savedPosition;
         transform.localRotation = savedRotation;
         transform.localScale = savedScale;
+        Rigidbody body = GetComponent<Rigidbody>();
+        if (body != null)
+        {
+            body.isKinematic = savedIsKinematic;
+            body.useGravity = savedUseGravity;
+            body.velocity = Vector3.zero;
+            body.angularVelocity = Vector3.zero;
+        }
     }
 }

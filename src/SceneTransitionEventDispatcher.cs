@@ -4,8 +4,8 @@ using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// Starts the game scene: loads the puzzle's saved world and tells every ITransitionEventListener
-/// each step of the scene change.
+/// Starts a scene: loads the puzzle's saved world, where the scene has a puzzle, and tells every
+/// ITransitionEventListener each step of the scene change.
 /// </summary>
 public class SceneTransitionEventDispatcher : MonoBehaviour
 {
@@ -38,9 +38,9 @@ public class SceneTransitionEventDispatcher : MonoBehaviour
         List<ITransitionEventListener> targets = new List<ITransitionEventListener>();
         foreach (MonoBehaviour behaviour in FindObjectsOfType<MonoBehaviour>())
         {
-            if (behaviour is ITransitionEventListener listener)
+            if (behaviour is ITransitionEventListener)
             {
-                targets.Add(listener);
+                targets.Add(behaviour as ITransitionEventListener);
             }
         }
         foreach (ITransitionEventListener listener in dontDestroyOnLoadListeners)
@@ -59,10 +59,14 @@ public class SceneTransitionEventDispatcher : MonoBehaviour
     private IEnumerator Start()
     {
         DispatchSceneChangeEvent(SceneChangeEventType.AfterSceneLoad, puzzle);
-        yield return StartCoroutine(Serializer.HandleLoadByXML(File.ReadAllText(Serializer.GetPuzzlePath(puzzle.name))));
-        // One frame so the objects just spawned have run Start.
-        yield return null;
-        DispatchSceneChangeEvent(SceneChangeEventType.AfterSaveDataRestored, puzzle);
+        // A scene without a puzzle (the home scene) has no world to load.
+        if (puzzle != null)
+        {
+            yield return StartCoroutine(Serializer.HandleLoadByXML(File.ReadAllText(Serializer.GetPuzzlePath(puzzle.name))));
+            // One frame so the objects just spawned have run Start.
+            yield return null;
+            DispatchSceneChangeEvent(SceneChangeEventType.AfterSaveDataRestored, puzzle);
+        }
         DispatchSceneChangeEvent(SceneChangeEventType.AfterFadeIn, puzzle);
     }
 }

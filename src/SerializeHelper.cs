@@ -23,14 +23,11 @@ public static class SerializeHelper
         }
     }
 
-    /// <summary>Writes text to path, creating its folder when missing.</summary>
+    /// <summary>
+    /// Writes text to path; its folder must exist.
+    /// </summary>
     public static void WriteString(string text, string path)
     {
-        string folder = Path.GetDirectoryName(path);
-        if (!string.IsNullOrEmpty(folder))
-        {
-            Directory.CreateDirectory(folder);
-        }
         File.WriteAllText(path, text);
     }
 }

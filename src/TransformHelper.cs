@@ -5,7 +5,9 @@ using UnityEngine;
 /// </summary>
 public static class TransformHelper
 {
-    /// <summary>The scene root object of that name, made when missing.</summary>
+    /// <summary>
+    /// The scene root object of that name, made when missing.
+    /// </summary>
     public static Transform GetStorageParent(string name)
     {
         foreach (Transform t in Object.FindObjectsOfType<Transform>())

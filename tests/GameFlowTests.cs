@@ -38,14 +38,13 @@ public class GameFlowTests : TestScene, IDisposable
 
         Assert.True(stray == null);
         Assert.Equal(1, second.Initialized);
-        Assert.True(Vector3.Distance(new Vector3(0.02f, Y, 0.2f), second.transform.position) < 1e-4f);
+        Assert.True(Vector3.Distance(new Vector3(0.22f, Y, 0.2f), second.transform.position) < 1e-4f);
         DynamicObject_Teleporter[] teleporters = Object.FindObjectsOfType<DynamicObject_Teleporter>();
         Assert.Equal(2, teleporters.Length);
         DynamicObject_Teleporter red = Array.Find(teleporters, t => t.resourceType == WorldObjectType.DynamicObject_TeleportRed);
         Assert.Equal(3, red.UniqueID);
         Assert.True(Vector3.Distance(new Vector3(-0.5f, Y, 0.5f), red.transform.position) < 1e-4f);
         Assert.True(Vector3.Distance(new Vector3(0f, Y, -0.4f), s.CueBall.position) < 1e-4f);
-        Assert.Equal(20f, s.Aim.Angle, 3);
         Assert.Equal(0, s.StateManager.CurrentRound);
         Assert.Equal(new[] { GameStateEventType.EnterGameState_Aim, GameStateEventType.GameIntroFinished, GameStateEventType.RoundsAnimFinished }, Events.States);
         Assert.True(s.PowerButton.eventTrigger.gameObject.activeSelf);
@@ -104,17 +103,18 @@ public class GameFlowTests : TestScene, IDisposable
     {
         GameScene s = Play();
         s.Cue.Angle = 90f;
-        s.Cue.Power = 0.1f;
+        s.Cue.Power = 1f;
         s.StateManager.Goto_PlayMode();
         EngineHost.RunSeconds(0.1f);
 
         Assert.Equal(1, Events.Count(GameWorldEventType.CueBallFired));
-        Assert.Equal(0.45f, s.CueBall.velocity.x, 2);
+        EngineHost.RunFrames(3);
+        Assert.InRange(s.CueBall.velocity.x, 4f, 4.5f);
         Assert.Equal(0f, s.CueBall.velocity.z, 4);
-        EngineHost.RunSeconds(3.2f);
+        EngineHost.RunSeconds(7.3f);
         Assert.True(s.CueBall.velocity.magnitude > 0.05f);
         Assert.Equal(0, Events.Count(GameWorldEventType.AllBallsStopped));
-        EngineHost.RunSeconds(1.5f);
+        EngineHost.RunSeconds(0.8f);
         Assert.Equal(1, Events.Count(GameWorldEventType.AllBallsStopped));
         Assert.Equal(Vector3.zero, s.CueBall.velocity);
     }
@@ -156,13 +156,12 @@ public class GameFlowTests : TestScene, IDisposable
     {
         GameScene s = Play();
         RectTransform left = (RectTransform)s.Paddles.transform.GetChild(0);
-        s.Input.CueAngleValueChange(20f);
         EventSystem.current.SetSelectedGameObject(left.gameObject);
         s.Paddles.OnPointerDown();
         EngineHost.RunSeconds(0.5f);
-        float firstHalf = 20f - s.Cue.Angle;
+        float firstHalf = -s.Cue.Angle;
         EngineHost.RunSeconds(0.5f);
-        float secondHalf = 20f - firstHalf - s.Cue.Angle;
+        float secondHalf = -firstHalf - s.Cue.Angle;
         s.Paddles.OnPointerUp();
 
         Assert.True(firstHalf > 0.3f && secondHalf > 2f * firstHalf, firstHalf + " then " + secondHalf);
@@ -300,6 +299,34 @@ public class GameFlowTests : TestScene, IDisposable
     }
 
     [Fact]
+    public void Rewind_MidRollOrDuringPocketPullLeavesBallsAtRestAndTheNextShotEnds()
+    {
+        GameScene s = Play();
+        Vector3 cueStart = s.CueBall.position;
+        Vector3 poolStart = s.PoolBall.position;
+        Vector3 toPoolBall = poolStart - cueStart;
+        s.Input.CueAngleValueChange(Mathf.Atan2(toPoolBall.x, toPoolBall.z) * Mathf.Rad2Deg);
+        s.Input.PowerButtonReleased(0.5f);
+        EngineHost.RunSeconds(1f);
+        Assert.True(s.PoolBall.velocity.magnitude > 0.1f);
+        s.Overlay.OnBtnRewind();
+        EngineHost.RunSeconds(1f);
+        Assert.True(Vector3.Distance(cueStart, s.CueBall.position) < 1e-4f);
+        Assert.True(Vector3.Distance(poolStart, s.PoolBall.position) < 1e-4f);
+
+        s.Input.CueAngleValueChange(Mathf.Atan2(0.04f, 1.15f) * Mathf.Rad2Deg);
+        s.Input.PowerButtonReleased(0.4f);
+        for (int i = 0; i < 300 && !s.CueBall.isKinematic; i++)
+        {
+            EngineHost.RunFrames(1);
+        }
+        Assert.True(s.CueBall.isKinematic);
+        s.Overlay.OnBtnRewind();
+        Shoot(s);
+        Assert.Equal(1, Events.Count(GameWorldEventType.AllBallsStopped));
+    }
+
+    [Fact]
     public void J11_ShakeAndVertigoMoveTheCamera()
     {
         GameObject go = Inactive("Camera");
@@ -401,9 +428,10 @@ public class GameFlowTests : TestScene, IDisposable
         EngineHost.RunSeconds(5f);
     }
 
-    /// <summary>Aims along +z onto the pool ball with a second ball on the reflected path.</summary>
+    /// <summary>Puts the pool ball just right of +z and aims along +z onto it, with a second ball on the reflected path.</summary>
     private static Rigidbody AimPastPoolBall(GameScene s)
     {
+        s.PoolBall.position = new Vector3(0.02f, Y, 0.2f);
         Rigidbody second = Ball("PoolBall", SecondBallSpot);
         s.Input.CueAngleValueChange(0f);
         EngineHost.RunFrames(1);

@@ -184,7 +184,6 @@ public class ToolsAndAdsTests : TestScene
         VideoAdsManager ads = Ads(out BasePopupWindow wait, out PopupVideoAdFailed fail);
         EngineHost.RunFrames(1);
         Assert.True(Advertisement.isInitialized);
-        Assert.Equal("android-id", Advertisement.gameId);
 
         var rewarded = new List<bool>();
         Advertisement.SetReadyForTest(ShowResult.Finished);
@@ -205,15 +204,23 @@ public class ToolsAndAdsTests : TestScene
 
         var interstitials = new List<bool>();
         ads.InterstitialEvent += interstitials.Add;
+        GameScene.RegisterTeleporterPrefabs();
         for (int i = 0; i < ApplicationGlobals.Ads_InterstitialSceneViewCount; i++)
         {
-            SceneTransitionEventDispatcher.DispatchSceneChangeEvent(SceneChangeEventType.AfterFadeIn, null);
+            EngineHost.LoadScene(1);
+            GameScene.Build();
+            EngineHost.RunSeconds(1f);
         }
         Assert.Equal(ApplicationGlobals.Ads_InterstitialSceneViewCount, PlayerPrefs.GetInt("GameSceneViews", 0));
         EngineHost.LoadScene(0);
         Advertisement.SetReadyForTest(ShowResult.Finished);
-        SceneTransitionEventDispatcher.DispatchSceneChangeEvent(SceneChangeEventType.AfterSceneLoad, null);
+        var exceptions = new List<string>();
+        Application.LogCallback onLog = (condition, stackTrace, type) => { if (type == LogType.Exception) exceptions.Add(condition); };
+        Application.logMessageReceived += onLog;
+        new GameObject("HomeScene", typeof(SceneTransitionEventDispatcher));
         EngineHost.RunSeconds(1f);
+        Application.logMessageReceived -= onLog;
+        Assert.Empty(exceptions);
         Assert.Equal(new[] { true }, interstitials);
         Assert.Equal(0, PlayerPrefs.GetInt("GameSceneViews", 0));
     }

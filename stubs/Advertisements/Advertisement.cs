@@ -14,9 +14,7 @@ namespace UnityEngine.Advertisements
     {
         Ready,
         NotAvailable,
-        Disabled,
-        Waiting,
-        NoFill
+        Waiting
     }
 
     /// <summary>Options for Show; resultCallback receives how the ad ended.</summary>
@@ -34,12 +32,8 @@ namespace UnityEngine.Advertisements
 
         public static bool isInitialized { get; private set; }
 
-        /// <summary>The game id given to Initialize (not Unity API).</summary>
-        internal static string gameId { get; private set; }
-
         public static void Initialize(string gameId, bool testMode)
         {
-            Advertisement.gameId = gameId;
             isInitialized = true;
         }
 
@@ -90,7 +84,6 @@ namespace UnityEngine.Advertisements
         {
             pendingResult = null;
             isInitialized = false;
-            gameId = null;
         }
     }
 }

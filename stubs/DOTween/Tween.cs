@@ -12,8 +12,6 @@ namespace DG.Tweening
     /// <summary>Easing curves used by the game; OutQuad is DOTween's default.</summary>
     public enum Ease
     {
-        Linear,
-        InQuad,
         OutQuad,
         InOutQuad,
         InCubic,
@@ -37,11 +35,6 @@ namespace DG.Tweening
 
         internal Tween()
         {
-        }
-
-        public bool IsActive()
-        {
-            return active;
         }
 
         /// <summary>True until the tween completes or is killed (a tween waiting out its delay is playing).</summary>
@@ -129,8 +122,6 @@ namespace DG.Tweening
             float u = 1f - t;
             switch (ease)
             {
-                case Ease.Linear: return t;
-                case Ease.InQuad: return t * t;
                 case Ease.OutQuad: return 1f - u * u;
                 case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : 1f - 2f * u * u;
                 case Ease.InCubic: return t * t * t;

@@ -34,20 +34,16 @@ namespace UnityEngine
 
     public enum RenderTextureFormat
     {
-        ARGB32,
-        Default
+        ARGB32
     }
 
     public enum FilterMode
     {
-        Point,
-        Bilinear,
         Trilinear
     }
 
     public enum TextureWrapMode
     {
-        Repeat,
         Clamp
     }
 
@@ -106,22 +102,18 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Play state only; no particles are drawn.
+    /// No particles are drawn: Play and Stop do nothing.
     /// </summary>
     public class ParticleSystem : Component
     {
         public bool playOnAwake { get; set; } = true;
 
-        public bool isPlaying { get; private set; }
-
         public void Play()
         {
-            isPlaying = true;
         }
 
         public void Stop()
         {
-            isPlaying = false;
         }
 
         /// <summary>

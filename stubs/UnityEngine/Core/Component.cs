@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour: parts of a GameObject, enabled state and coroutines.
-using System;
 using System.Collections;
 
 namespace UnityEngine
@@ -43,16 +42,6 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return go.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return go.GetComponent(type);
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return go.GetComponents<T>();
         }
 
         public T GetComponentInChildren<T>(bool includeInactive = false)
@@ -110,16 +99,6 @@ namespace UnityEngine
         public void StopCoroutine(string methodName)
         {
             World.StopCoroutines(c => c.owner == this && c.methodName == methodName);
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            World.StopCoroutines(c => c == routine);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            World.StopCoroutines(c => c.owner == this && c.root == routine);
         }
 
         public void StopAllCoroutines()

@@ -26,10 +26,6 @@ namespace UnityEngine
             get { return this; }
         }
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -94,7 +90,7 @@ namespace UnityEngine
             {
                 foreach (Type needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                 {
-                    if (needed != null && !typeof(Transform).IsAssignableFrom(needed) && GetComponent(needed) == null)
+                    if (needed != null && !typeof(Transform).IsAssignableFrom(needed) && !components.Any(needed.IsInstanceOfType))
                     {
                         AddComponent(needed);
                     }
@@ -111,16 +107,6 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return components.OfType<T>().FirstOrDefault();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return components.FirstOrDefault(type.IsInstanceOfType);
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return components.OfType<T>().ToArray();
         }
 
         public T GetComponentInChildren<T>(bool includeInactive = false)

@@ -34,11 +34,6 @@ namespace UnityEngine
             return !(a == b);
         }
 
-        public static implicit operator bool(Object o)
-        {
-            return !(o is null) && !o.destroyed;
-        }
-
         public static void Destroy(Object obj, float t = 0f)
         {
             World.Destroy(obj, t);
@@ -64,11 +59,6 @@ namespace UnityEngine
             return (T)World.Find(typeof(T)).FirstOrDefault();
         }
 
-        public static Object FindObjectOfType(Type type)
-        {
-            return World.Find(type).FirstOrDefault();
-        }
-
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             return World.Find(typeof(T)).Cast<T>().ToArray();
@@ -88,13 +78,6 @@ namespace UnityEngine
     public enum HideFlags
     {
         None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
         HideAndDontSave = 61
     }
 }

@@ -19,10 +19,9 @@ namespace UnityEngine
             this.keys = keys;
         }
 
-        /// <summary>A copy of the keys; setting sorts them by time.</summary>
+        /// <summary>Replaces the keys, sorted by time.</summary>
         public Keyframe[] keys
         {
-            get => keyList.ToArray();
             set
             {
                 keyList.Clear();

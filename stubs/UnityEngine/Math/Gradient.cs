@@ -12,7 +12,6 @@ namespace UnityEngine
 
         public GradientColorKey[] colorKeys
         {
-            get => (GradientColorKey[])colors.Clone();
             set
             {
                 colors = (GradientColorKey[])value.Clone();
@@ -22,7 +21,6 @@ namespace UnityEngine
 
         public GradientAlphaKey[] alphaKeys
         {
-            get => (GradientAlphaKey[])alphas.Clone();
             set
             {
                 alphas = (GradientAlphaKey[])value.Clone();

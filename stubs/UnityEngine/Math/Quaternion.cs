@@ -44,7 +44,6 @@ namespace UnityEngine
                 return new Vector3(Wrap(Math.Asin(-m12)), Wrap(Math.Atan2(2 * (qx * qz + qw * qy), 1 - 2 * (qx * qx + qy * qy))),
                     Wrap(Math.Atan2(2 * (qx * qy + qw * qz), 1 - 2 * (qx * qx + qz * qz))));
             }
-            set => this = Euler(value);
         }
 
         private static float Wrap(double radians)
@@ -92,8 +91,6 @@ namespace UnityEngine
             }
             return AngleAxis(Vector3.SignedAngle(turn * Vector3.up, Vector3.Cross(f, r), f), f) * turn;
         }
-
-        public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 
         public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
         {
@@ -147,10 +144,6 @@ namespace UnityEngine
             Vector3 u = new Vector3(q.x, q.y, q.z), t = 2f * Vector3.Cross(u, v);
             return v + q.w * t + Vector3.Cross(u, t);
         }
-
-        /// <summary>True when both describe (almost) the same rotation, as Unity's dot test.</summary>
-        public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 1f - 1e-6f;
-        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
 
         public override bool Equals(object other) => other is Quaternion q && x == q.x && y == q.y && z == q.z && w == q.w;
         public override int GetHashCode() => HashCode.Combine(x, y, z, w);

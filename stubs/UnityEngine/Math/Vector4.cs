@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace UnityEngine
 {
-    /// <summary>A 4D vector; converts to and from Vector3 (w dropped / set to 0) as in Unity.</summary>
+    /// <summary>A 4D vector; converts from Vector3 (w set to 0) as in Unity.</summary>
     public struct Vector4
     {
         public float x;
@@ -20,16 +20,7 @@ namespace UnityEngine
             this.w = w;
         }
 
-        public static bool operator ==(Vector4 a, Vector4 b)
-        {
-            float dx = a.x - b.x, dy = a.y - b.y, dz = a.z - b.z, dw = a.w - b.w;
-            return dx * dx + dy * dy + dz * dz + dw * dw < 9.99999944e-11f;
-        }
-
-        public static bool operator !=(Vector4 a, Vector4 b) => !(a == b);
-
         public static implicit operator Vector4(Vector3 v) => new Vector4(v.x, v.y, v.z, 0f);
-        public static implicit operator Vector3(Vector4 v) => new Vector3(v.x, v.y, v.z);
 
         public override bool Equals(object other) => other is Vector4 v && x == v.x && y == v.y && z == v.z && w == v.w;
         public override int GetHashCode() => HashCode.Combine(x, y, z, w);

@@ -5,7 +5,6 @@ namespace UnityEngine
 {
     public class CapsuleCollider : Collider
     {
-        public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
         public int direction { get; set; } = 1;
@@ -20,7 +19,7 @@ namespace UnityEngine
             float radiusScale = direction == 0 ? Math.Max(sy, sz) : direction == 2 ? Math.Max(sx, sy) : Math.Max(sx, sz);
             r = radius * radiusScale;
             Vector3 half = transform.rotation * axis * Math.Max(0f, height * axisScale * 0.5f - r);
-            Vector3 c = transform.TransformPoint(center);
+            Vector3 c = transform.position;
             a = c - half;
             b = c + half;
         }

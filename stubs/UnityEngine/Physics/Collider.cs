@@ -28,10 +28,6 @@ namespace UnityEngine
                 }
                 return instance;
             }
-            set
-            {
-                sharedMaterial = instance = value;
-            }
         }
 
         /// <summary>The world-space segment a..b and the radius around it.</summary>

@@ -3,20 +3,11 @@ namespace UnityEngine
 {
     public struct ContactPoint
     {
-        internal ContactPoint(Vector3 point, Vector3 normal, Collider thisCollider, Collider otherCollider)
+        internal ContactPoint(Vector3 point)
         {
             this.point = point;
-            this.normal = normal;
-            this.thisCollider = thisCollider;
-            this.otherCollider = otherCollider;
         }
 
         public Vector3 point { get; }
-
-        /// <summary>Points from the other collider towards this one.</summary>
-        public Vector3 normal { get; }
-
-        public Collider thisCollider { get; }
-        public Collider otherCollider { get; }
     }
 }

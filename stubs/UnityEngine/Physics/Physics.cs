@@ -211,13 +211,13 @@ namespace UnityEngine
                     bool stay = touching.TryGetValue(key, out bool wasTrigger);
                     if (stay && wasTrigger != trigger)
                     {
-                        QueuePair(messages, x, y, wasTrigger, "Exit", Vector3.zero, Vector3.zero, false);
+                        QueuePair(messages, x, y, wasTrigger, "Exit", Vector3.zero, false);
                         stay = false;
                     }
                     // The normal points from y towards x; the contact lies midway between the two surfaces.
                     Vector3 normal = distance > 0f ? gap / distance : Vector3.up;
                     Vector3 point = (px - normal * xr + py + normal * yr) * 0.5f;
-                    QueuePair(messages, x, y, trigger, stay ? "Stay" : "Enter", point, normal, true);
+                    QueuePair(messages, x, y, trigger, stay ? "Stay" : "Enter", point, true);
                 }
             }
             foreach (KeyValuePair<(Collider, Collider), bool> pair in touching)
@@ -225,7 +225,7 @@ namespace UnityEngine
                 (Collider x, Collider y) = pair.Key;
                 if (!now.ContainsKey(pair.Key) && Live(x) && Live(y))
                 {
-                    QueuePair(messages, x, y, pair.Value, "Exit", Vector3.zero, Vector3.zero, false);
+                    QueuePair(messages, x, y, pair.Value, "Exit", Vector3.zero, false);
                 }
             }
             touching = now;
@@ -244,10 +244,10 @@ namespace UnityEngine
             return col != null && col.enabled && col.gameObject.activeInHierarchy;
         }
 
-        private static void QueuePair(List<(GameObject, string, object)> messages, Collider x, Collider y, bool trigger, string phase, Vector3 point, Vector3 normal, bool contact)
+        private static void QueuePair(List<(GameObject, string, object)> messages, Collider x, Collider y, bool trigger, string phase, Vector3 point, bool contact)
         {
-            Queue(messages, x, y, trigger, phase, contact ? new[] { new ContactPoint(point, normal, x, y) } : Array.Empty<ContactPoint>());
-            Queue(messages, y, x, trigger, phase, contact ? new[] { new ContactPoint(point, -normal, y, x) } : Array.Empty<ContactPoint>());
+            Queue(messages, x, y, trigger, phase, contact ? new[] { new ContactPoint(point) } : Array.Empty<ContactPoint>());
+            Queue(messages, y, x, trigger, phase, contact ? new[] { new ContactPoint(point) } : Array.Empty<ContactPoint>());
         }
 
         /// <summary>Queues the message for self's object, and for its body's object when that is another one.</summary>

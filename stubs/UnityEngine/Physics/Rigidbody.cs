@@ -26,7 +26,6 @@ namespace UnityEngine
 
         public float mass { get; set; } = 1f;
         public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
         public bool isKinematic { get; set; }
         public bool useGravity { get; set; } = true;
         public float maxAngularVelocity { get; set; } = 7f;
@@ -85,8 +84,6 @@ namespace UnityEngine
             switch (mode)
             {
                 case ForceMode.Force: return v * (Time.fixedDeltaTime / mass);
-                case ForceMode.Acceleration: return v * Time.fixedDeltaTime;
-                case ForceMode.Impulse: return v / mass;
                 default: return v;
             }
         }
@@ -99,7 +96,8 @@ namespace UnityEngine
                 return;
             }
             linear *= Math.Max(0f, 1f - drag * dt);
-            angular *= Math.Max(0f, 1f - angularDrag * dt);
+            // 0.05 is Unity's default angular drag.
+            angular *= Math.Max(0f, 1f - 0.05f * dt);
             float spin = angular.magnitude;
             if (spin > maxAngularVelocity)
             {
