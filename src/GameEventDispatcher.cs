@@ -41,7 +41,7 @@ public static class GameEventDispatcher
     /// </summary>
     private static GameEventListener[] GetListeners()
     {
-        listeners.RemoveAll(listener => listener == null);
+        listeners.RemoveAll((listener) => { return listener == null; });
         return listeners.ToArray();
     }
 }
