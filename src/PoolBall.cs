@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// On every ball: tells whether it is done moving, and sets it to rest once it has stayed slow for
-/// a short time, so a shot ends.
+/// On every ball: tells whether it is done moving, and sets it to rest once, when it has first stayed
+/// slow for a short time, so a shot ends.
 /// </summary>
 [RequireComponent(typeof(Rigidbody))]
 public class PoolBall : MonoBehaviour
@@ -42,6 +42,11 @@ public class PoolBall : MonoBehaviour
         if (body.isKinematic || body.velocity.sqrMagnitude > stopSpeed * stopSpeed)
         {
             slowTime = 0f;
+            return;
+        }
+        // Set to rest once; a later push is left to move it.
+        if (slowTime >= stopDelay)
+        {
             return;
         }
         slowTime += Time.deltaTime;

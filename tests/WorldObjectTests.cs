@@ -258,8 +258,8 @@ public class WorldObjectTests : TestScene
         Assert.Equal(Vector3.zero, ball.velocity);
 
         World(GameWorldEventType.CueBallFired);
-        EngineHost.RunSeconds(0.1f);
-        Assert.True(ball.velocity.z > 0.02f);
+        EngineHost.RunSeconds(0.5f);
+        Assert.True(ball.position.z > Centre.z + 0.35f);
         World(GameWorldEventType.AllBallsStopped);
         ball.velocity = Vector3.zero;
         EngineHost.RunSeconds(0.1f);
