@@ -54,7 +54,10 @@ public class CameraShakeFX : BaseCameraFXHandler {
         if(OverrideDisabled)
         {
             // This returns before the decay step, so amount stays where it is while disabled.
-            postFX.enabled = false;
+            if(postFX != null)
+            {
+                postFX.enabled = false;
+            }
             return;
         }
 

@@ -48,6 +48,7 @@ public class CameraVertigoFX : BaseCameraFXHandler
         {
             if(args is float)
             {
+                DOTween.Kill(this);
                 this.amount = (float)args;
             }
         }
@@ -58,7 +59,7 @@ public class CameraVertigoFX : BaseCameraFXHandler
                 DOTween.Kill(this);
                 // A cancelled shot eases back over 0.75 s. A fired shot snaps back faster, over
                 // 0.25 s.
-                DOTween.To(() => amount, (value) => amount = value, 0, animationDurationCanceled).SetEase(Ease.InOutQuad);
+                DOTween.To(() => amount, (value) => amount = value, 0, animationDurationCanceled).SetEase(Ease.InOutQuad).SetTarget(this);
             }
         }
     }
@@ -69,7 +70,7 @@ public class CameraVertigoFX : BaseCameraFXHandler
         if(type == GameWorldEventType.CueBallFired)
         {
             DOTween.Kill(this);
-            DOTween.To(() => amount, (value) => amount = value, 0, animationDurationRelease).SetEase(Ease.OutCubic);
+            DOTween.To(() => amount, (value) => amount = value, 0, animationDurationRelease).SetEase(Ease.OutCubic).SetTarget(this);
         }
     }
 }

@@ -40,7 +40,7 @@ public class DynamicObject_ConvayorBelt : RestorableGameObject {
         float projSideVecMag = myVecProjSide.magnitude;
         // The pull fades near the centre: 0.075 off-centre with a max of 0.15 scales it by 0.5.
         float projSideVecLerp = Mathf.Clamp01(projSideVecMag / sidewaysMaxDis);
-        Vector3 projSideForce = (myVecProjSide / projSideVecMag) * Mathf.Min(projSideVecMag, targetSideVelocity * Time.fixedDeltaTime) * projSideVecLerp;
+        Vector3 projSideForce = myVecProjSide.normalized * Mathf.Min(projSideVecMag, targetSideVelocity * Time.fixedDeltaTime) * projSideVecLerp;
 
         float targetForeVelocity = body.mass * forwardSpeed;
         float targetForeVelocityMag = Vector3.Project(body.velocity, myForward).magnitude;

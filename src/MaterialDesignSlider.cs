@@ -37,6 +37,8 @@ public class MaterialDesignSlider : MonoBehaviour
 		downRect = downState.GetComponent<RectTransform>();
 		normalText = normalState.GetComponentInChildren<Text>();
 		downText = downState.GetComponentInChildren<Text>();
+		// The resting height is captured once, and EndDrag returns to it.
+		normalIdentityPos = normalRect.anchoredPosition.y;
 		normalState.alpha = 1f;
 		downState.alpha = 0f;
 	}
@@ -44,8 +46,6 @@ public class MaterialDesignSlider : MonoBehaviour
 	public void BeginDrag()
 	{
 		KillTweens();
-		// The resting height is captured at each drag start, and EndDrag returns to it.
-		normalIdentityPos = normalRect.anchoredPosition.y;
 		normalState.alpha = 1f;
 		normalRect.anchoredPosition = new Vector3(normalRect.anchoredPosition.x, normalIdentityPos, 0f);
 		normalRect.localScale = Vector3.one;

@@ -132,8 +132,10 @@ public class RiggedReflection : GameEventListener {
         info.EnterExitTimestamp = Time.realtimeSinceStartup;
 
         float speed = currentVelocity.magnitude;
-        if (speed < bypassMinVelocity)
+        if (speed < bypassMinVelocity) {
+            contactInfos[coll] = info;
             return;
+        }
 
         Vector3 initialDir = currentVelocity / speed;
         // The cast starts one radius behind the previous position, against the travel direction,

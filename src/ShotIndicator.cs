@@ -265,7 +265,7 @@ public class ShotIndicator : MonoBehaviour, ITransitionEventListener
     {
         // SphereCastAll returns hits in no set order, so they are sorted by distance. The first
         // hit to pass the filters below is the nearest.
-        RaycastHit[] multiHitInfo = Physics.SphereCastAll(cueBallPos, firstRaycastRadius, rayDir, layerMask);
+        RaycastHit[] multiHitInfo = Physics.SphereCastAll(cueBallPos, firstRaycastRadius, rayDir, Mathf.Infinity, layerMask);
         Array.Sort(multiHitInfo, (a, b) =>
         {
             return a.distance.CompareTo(b.distance);

@@ -117,10 +117,10 @@ public class VideoAdsManager : MonoBehaviour, ITransitionEventListener
         float time = Time.realtimeSinceStartup;
 
         //check if the ad is ready
-        if (!Advertisement.IsReady())
+        if (!Advertisement.IsReady("rewardedVideo"))
         {
             popupWait.Show();
-            while (!Advertisement.IsReady()
+            while (!Advertisement.IsReady("rewardedVideo")
                 && Time.realtimeSinceStartup - time < ApplicationGlobals.Ads_RewardWaitTimeOut)
             {
                 yield return new WaitForSeconds(0.2f);
@@ -129,7 +129,7 @@ public class VideoAdsManager : MonoBehaviour, ITransitionEventListener
         }
 
         //if itś ready, show;
-        if (Advertisement.IsReady())
+        if (Advertisement.IsReady("rewardedVideo"))
         {
             var options = new ShowOptions();
             options.resultCallback = OnRewardAdShowed;
@@ -138,7 +138,7 @@ public class VideoAdsManager : MonoBehaviour, ITransitionEventListener
         }
         else
         {
-            Debug.LogWarning("HandleShowRewardAd ERROR: Ad not ready! " + Advertisement.GetPlacementState());
+            Debug.LogWarning("HandleShowRewardAd ERROR: Ad not ready! " + Advertisement.GetPlacementState("rewardedVideo"));
 
             popupFail.ShowFailed();
 
@@ -183,6 +183,7 @@ public class VideoAdsManager : MonoBehaviour, ITransitionEventListener
         {
             StopCoroutine("HandleShowInterstitial");
             StopCoroutine("HandleShowRewardAd");
+            popupWait.Hide();
         }
         else if (type == SceneChangeEventType.AfterSceneLoad)
         {

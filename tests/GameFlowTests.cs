@@ -359,9 +359,18 @@ public class GameFlowTests : TestScene, IDisposable
         GameEventDispatcher.DispatchGameStateEvent(GameStateEventType.OnUIPowerButtonCanceled, null);
         EngineHost.RunSeconds(0.4f);
         Assert.InRange(cam.fieldOfView, 60.5f, 69.5f);
-        EngineHost.RunSeconds(0.5f);
+        GameEventDispatcher.DispatchGameStateEvent(GameStateEventType.OnUIPowerIncrement, null, 0.4f);
+        EngineHost.RunFrames(3);
+        Assert.Equal(70f, cam.fieldOfView, 2);
+        GameEventDispatcher.DispatchGameStateEvent(GameStateEventType.OnUIPowerButtonCanceled, null);
+        EngineHost.RunSeconds(0.9f);
         Assert.Equal(rest.y, cam.transform.position.y, 4);
         Assert.Equal(60f, cam.fieldOfView, 3);
+
+        go.GetComponent<CameraShakeFX>().OverrideDisabled = true;
+        GameEventDispatcher.DispatchGameStateEvent(GameStateEventType.OnUIPowerIncrement, null, 0.4f);
+        EngineHost.RunFrames(1);
+        Assert.Equal(70f, cam.fieldOfView, 2);
     }
 
     [Fact]

@@ -98,6 +98,15 @@ public class ToolsAndAdsTests : TestScene
         Assert.Equal(0f, down.alpha, 3);
         Assert.Equal(1f, normal.alpha, 3);
         Assert.Equal(0f, normal.GetComponent<RectTransform>().anchoredPosition.y, 2);
+
+        mds.BeginDrag();
+        EngineHost.RunSeconds(0.5f);
+        mds.EndDrag();
+        EngineHost.RunSeconds(0.1f);
+        mds.BeginDrag();
+        mds.EndDrag();
+        EngineHost.RunSeconds(0.5f);
+        Assert.Equal(0f, normal.GetComponent<RectTransform>().anchoredPosition.y, 2);
     }
 
     [Fact]
@@ -186,13 +195,14 @@ public class ToolsAndAdsTests : TestScene
         Assert.True(Advertisement.isInitialized);
 
         var rewarded = new List<bool>();
-        Advertisement.SetReadyForTest(ShowResult.Finished);
+        Advertisement.SetReadyForTest("rewardedVideo", ShowResult.Finished);
         ads.ShowRewardAd(rewarded.Add, VideoAdsManager.RewardType.Reward_GetHint, "Puzzle01");
         EngineHost.RunFrames(1);
         Assert.Equal(new[] { true }, rewarded);
         Assert.Equal(new[] { VideoAdsManager.AdEvent.Reward_Succes, VideoAdsManager.AdEvent.ShowAd }, adEvents);
 
         adEvents.Clear();
+        Advertisement.SetReadyForTest("video", ShowResult.Finished);
         ads.ShowRewardAd(rewarded.Add, VideoAdsManager.RewardType.Reward_GetHint, "Puzzle01");
         EngineHost.RunSeconds(ApplicationGlobals.Ads_RewardWaitTimeOut - 1f);
         Assert.True(wait.gameObject.activeSelf);
@@ -213,7 +223,7 @@ public class ToolsAndAdsTests : TestScene
         }
         Assert.Equal(ApplicationGlobals.Ads_InterstitialSceneViewCount, PlayerPrefs.GetInt("GameSceneViews", 0));
         EngineHost.LoadScene(0);
-        Advertisement.SetReadyForTest(ShowResult.Finished);
+        Advertisement.SetReadyForTest("video", ShowResult.Finished);
         var exceptions = new List<string>();
         Application.LogCallback onLog = (condition, stackTrace, type) => { if (type == LogType.Exception) exceptions.Add(condition); };
         Application.logMessageReceived += onLog;
@@ -240,7 +250,7 @@ public class ToolsAndAdsTests : TestScene
             var rewarded = new List<bool>();
             adEvents.Clear();
             fail.Hide();
-            Advertisement.SetReadyForTest(result);
+            Advertisement.SetReadyForTest("rewardedVideo", result);
             ads.ShowRewardAd(rewarded.Add, VideoAdsManager.RewardType.Reward_GetExtraShot, "Puzzle01");
             EngineHost.RunFrames(1);
             Assert.Equal(new[] { false }, rewarded);

@@ -226,8 +226,11 @@ public class WorldObjectTests : TestScene
         belt.SetActive(true);
         Rigidbody ball = Ball("PoolBall", Centre + new Vector3(0.1f, 0f, 0f));
         Set(ball.GetComponent<PoolBall>(), "stopSpeed", 10f);
+        Rigidbody onCentreLine = Ball("PoolBall", Centre + new Vector3(0f, 0f, -0.1f));
 
         EngineHost.RunSeconds(0.1f);
+        Assert.Equal(0f, onCentreLine.velocity.x);
+        Assert.True(onCentreLine.velocity.z > 0.05f);
         Assert.True(ball.velocity.z > 0.05f);
         Assert.True(ball.velocity.x < -0.05f);
         Assert.True(ball.position.x < 0.1f);

@@ -1,5 +1,6 @@
 // Stand-in for the Unity Ads service (UnityEngine.Advertisements): no ad is ever ready unless a test makes one ready.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine.Advertisements
 {
@@ -23,10 +24,13 @@ namespace UnityEngine.Advertisements
         public Action<ShowResult> resultCallback { get; set; }
     }
 
-    /// <summary>The ads service. An ad is ready only after Initialize and a test's SetReadyForTest; showing it consumes it.</summary>
+    /// <summary>
+    /// The ads service. An ad of a placement is ready only after Initialize and a test's SetReadyForTest; showing it
+    /// consumes it. The default placement is "video".
+    /// </summary>
     public static class Advertisement
     {
-        private static ShowResult? pendingResult;
+        private static readonly Dictionary<string, ShowResult> pendingResults = new Dictionary<string, ShowResult>();
 
         public static bool isSupported => true;
 
@@ -39,12 +43,12 @@ namespace UnityEngine.Advertisements
 
         public static bool IsReady()
         {
-            return IsReady(null);
+            return IsReady("video");
         }
 
         public static bool IsReady(string placementId)
         {
-            return isInitialized && pendingResult.HasValue;
+            return isInitialized && pendingResults.ContainsKey(placementId);
         }
 
         /// <summary>Shows the ready ad: hands its result to options.resultCallback at once. Does nothing when not ready.</summary>
@@ -54,14 +58,9 @@ namespace UnityEngine.Advertisements
             {
                 return;
             }
-            ShowResult result = pendingResult.Value;
-            pendingResult = null;
+            ShowResult result = pendingResults[placementId];
+            pendingResults.Remove(placementId);
             options?.resultCallback?.Invoke(result);
-        }
-
-        public static PlacementState GetPlacementState()
-        {
-            return GetPlacementState(null);
         }
 
         public static PlacementState GetPlacementState(string placementId)
@@ -70,19 +69,19 @@ namespace UnityEngine.Advertisements
             {
                 return PlacementState.NotAvailable;
             }
-            return pendingResult.HasValue ? PlacementState.Ready : PlacementState.Waiting;
+            return IsReady(placementId) ? PlacementState.Ready : PlacementState.Waiting;
         }
 
-        /// <summary>Test-only, not Unity API: makes one ad ready (once initialized); showing it yields result.</summary>
-        public static void SetReadyForTest(ShowResult result)
+        /// <summary>Test-only, not Unity API: makes one ad of the placement ready (once initialized); showing it yields result.</summary>
+        public static void SetReadyForTest(string placementId, ShowResult result)
         {
-            pendingResult = result;
+            pendingResults[placementId] = result;
         }
 
         /// <summary>Back to the uninitialized state with no ad ready; called by EngineHost.Reset.</summary>
         internal static void Reset()
         {
-            pendingResult = null;
+            pendingResults.Clear();
             isInitialized = false;
         }
     }

@@ -11,10 +11,10 @@ namespace DG.Tweening
         private static readonly List<Tween> tweens = new List<Tween>();
         private static DOTweenRunner runner;
 
-        /// <summary>Tweens a float; the target is the setter's Target (`this` for a lambda that only uses fields).</summary>
+        /// <summary>Tweens a float; it has no target until SetTarget gives it one.</summary>
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
         {
-            return Play(getter, setter, endValue, duration, setter.Target, LerpFloat);
+            return Play(getter, setter, endValue, duration, null, LerpFloat);
         }
 
         /// <summary>Kills every tween whose target is targetOrId; returns how many were killed.</summary>

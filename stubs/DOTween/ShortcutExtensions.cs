@@ -57,6 +57,13 @@ namespace DG.Tweening
             return t;
         }
 
+        /// <summary>The target that DOTween.Kill(target) matches.</summary>
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            t.target = target;
+            return t;
+        }
+
         public static T SetDelay<T>(this T t, float delay) where T : Tween
         {
             t.delay = delay;
