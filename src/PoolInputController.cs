@@ -19,13 +19,13 @@ public class PoolInputController : GameEventListener
 
 	public void PowerButtonReleased(float power)
 	{
-		cueController.Power = (indicator.Power = power);
+		cueController.Power = indicator.Power = power;
 		stateManager.Goto_PlayMode();
 	}
 
 	public void PowerButtonHold(float power)
 	{
-		cueController.Power = (indicator.Power = power);
+		cueController.Power = indicator.Power = power;
 	}
 
 	public void CueAngleValueChange(float Angle)
@@ -34,7 +34,7 @@ public class PoolInputController : GameEventListener
 		// cue, indicator, placement and paddles in a single assignment.
 		if (!float.IsNaN(Angle) && !float.IsInfinity(Angle))
 		{
-			aim.Angle = (cueController.Angle = (indicator.Angle = (placement.Angle = (paddles.Angle = Angle))));
+			aim.Angle = cueController.Angle = indicator.Angle = placement.Angle = paddles.Angle = Angle;
 		}
 	}
 
@@ -48,7 +48,7 @@ public class PoolInputController : GameEventListener
 			{
 				resetTween.Kill();
 			}
-			cueController.Power = (indicator.Power = 0f);
+			cueController.Power = indicator.Power = 0f;
 		}
 		else if (type == GameStateEventType.OnUIPowerButtonCanceled)
 		{
@@ -59,10 +59,7 @@ public class PoolInputController : GameEventListener
 			// Power eases back to zero over 0.35 s through PowerButtonHold, which keeps the cue
 			// and indicator in step. Any previous reset is killed first, so two tweens never drive
 			// power at once.
-			resetTween = DOTween.To(() => cueController.Power, delegate(float s)
-			{
-				PowerButtonHold(s);
-			}, 0f, 0.35f).SetEase(Ease.InOutQuad);
+			resetTween = DOTween.To(() => cueController.Power, value => PowerButtonHold(value), 0f, 0.35f).SetEase(Ease.InOutQuad);
 		}
 	}
 

@@ -275,13 +275,13 @@ public class PowerButtonController : GameEventListener
     public override void NotifyGameStateEvent(GameStateEventType type, MonoBehaviour sender, object args)
     {
         // when we animate the camera towards a side were there is another shot to consider
-        if ((type == GameStateEventType.ShowCameraMovementUI) || (type == GameStateEventType.HideCameraMovementUI) || (type == GameStateEventType.RoundsAnimFinished))
+        if (type == GameStateEventType.ShowCameraMovementUI || type == GameStateEventType.HideCameraMovementUI || type == GameStateEventType.RoundsAnimFinished)
         {
-            if ((type == GameStateEventType.ShowCameraMovementUI))
+            if (type == GameStateEventType.ShowCameraMovementUI)
             {
                 Hide(false);
             }
-            else if ((type == GameStateEventType.HideCameraMovementUI) || (type == GameStateEventType.RoundsAnimFinished))
+            else if (type == GameStateEventType.HideCameraMovementUI || type == GameStateEventType.RoundsAnimFinished)
             {
                 Show();
             }

@@ -250,7 +250,7 @@ public class RadialCueAngleInput : GameEventListener, ITransitionEventListener
         {
             // evalutate the control softness package based on the max distance during this "down->drag->up session
             float evalDistance = maxDistWasReached ? 1f : Mathf.Clamp01(GetProjectedDifference(GetCurrentAxis(), downAxis) / distSensitivityMaxDistance);
-            maxDistWasReached = evalDistance == 1f ? true : false;
+            maxDistWasReached = evalDistance == 1f;
             currentSensitivity = distSensitivityCurve.Evaluate(evalDistance);
         }
 
