@@ -82,7 +82,7 @@ public class AimLeftRightPaddles : GameEventListener
 	private void Update()
 	{
 		// Without a listener nothing runs, including the hold-time ramp.
-		if (!(OnAngleChanged == null))
+		if (OnAngleChanged != null)
 		{
 			if (isDownLeft || isDownRight)
 			{
@@ -97,21 +97,21 @@ public class AimLeftRightPaddles : GameEventListener
 			}
 			// The curve is sampled on 0..1 and blends min and max speed. For example, a curve
 			// value of 0.5 gives 0.015 + 0.5 × (10 − 0.015) ≈ 5.01 angle units per second.
-			float num = sensitivityIncrementCurve.Evaluate(currentIncrementTime / sensitivityIncrementAccelDuration);
-			float num2 = Mathf.Lerp(angleMinSensitivity, angleMaxSensitivity, num);
+			float sensitivityLerp = sensitivityIncrementCurve.Evaluate(currentIncrementTime / sensitivityIncrementAccelDuration);
+			float angleSpeed = Mathf.Lerp(angleMinSensitivity, angleMaxSensitivity, sensitivityLerp);
 			if (isDownLeft)
 			{
 				// Left lowers the angle and right raises it. Only the proposed value is sent, and
 				// Angle itself is not changed here.
-				OnAngleChanged.Invoke(Angle - Time.deltaTime * num2);
+				OnAngleChanged.Invoke(Angle - Time.deltaTime * angleSpeed);
 			}
 			else if (isDownRight)
 			{
-				OnAngleChanged.Invoke(Angle + Time.deltaTime * num2);
+				OnAngleChanged.Invoke(Angle + Time.deltaTime * angleSpeed);
 			}
 			if (isDownLeft || isDownRight)
 			{
-				GameEventDispatcher.DispatchGameStateEvent(GameStateEventType.OnCueOrientationDrag, this, num);
+				GameEventDispatcher.DispatchGameStateEvent(GameStateEventType.OnCueOrientationDrag, this, sensitivityLerp);
 			}
 		}
 	}
@@ -139,16 +139,16 @@ public class AimLeftRightPaddles : GameEventListener
 		{
 			// The paddles return after 1.5 s when the round has changed and after 0.5 s within the
 			// same round. This only happens once the intro has finished.
-			int currentRound = (sender as GameStateManager).CurrentRound;
-			Show((currentRound == this.currentRound) ? 0.5f : 1.5f);
-			this.currentRound = currentRound;
+			int round = (sender as GameStateManager).CurrentRound;
+			Show((round == currentRound) ? 0.5f : 1.5f);
+			currentRound = round;
 		}
 	}
 
 	private void Hide(bool instant)
 	{
 		// Before Start has cached the icons, Show and Hide do nothing.
-		if (!(iconLeft == null) && !(iconRight == null))
+		if (iconLeft != null && iconRight != null)
 		{
 			// Running tweens are killed first so a show and a hide never overlap.
 			KillAllTweens();
@@ -160,7 +160,7 @@ public class AimLeftRightPaddles : GameEventListener
 
 	private void Show(float delay = 0f)
 	{
-		if (!(iconLeft == null) && !(iconRight == null))
+		if (iconLeft != null && iconRight != null)
 		{
 			KillAllTweens();
 			AnimatePaddle(paddleLeft, iconLeft, identPadleLeft, 1f, false, delay);

@@ -115,14 +115,14 @@ public class AimModeSideBar : GameEventListener
 		}
 		else if (type == GameStateEventType.EnterGameState_Aim && sender is GameStateManager)
 		{
-			int currentRound = (sender as GameStateManager).CurrentRound;
+			int round = (sender as GameStateManager).CurrentRound;
 			// On a new round the sidebar waits for RoundsAnimFinished. Returning to aim in the
 			// same round shows it at once.
-			if (this.currentRound == currentRound)
+			if (currentRound == round)
 			{
 				Show();
 			}
-			this.currentRound = currentRound;
+			currentRound = round;
 		}
 		else if (type == GameStateEventType.OnUIPowerButtonDown)
 		{
@@ -165,7 +165,7 @@ public class AimModeSideBar : GameEventListener
 		{
 			// Each child starts 0.1 s after the previous one, so the third starts at 0.2 s. The
 			// callback goes on the last child, which starts last and so finishes last.
-			Tweener tweener = (containerBottomLeft.GetChild(i) as RectTransform).DOAnchorPos(btnsIdentPos[i], 0.35f).SetEase(Ease.OutCubic).SetDelay((float)i * 0.1f);
+			Tweener tweener = (containerBottomLeft.GetChild(i) as RectTransform).DOAnchorPos(btnsIdentPos[i], 0.35f).SetEase(Ease.OutCubic).SetDelay(i * 0.1f);
 			if (OnComplete != null && i == childCount - 1)
 			{
 				tweener.OnComplete(OnComplete);
@@ -184,7 +184,7 @@ public class AimModeSideBar : GameEventListener
 				(containerBottomLeft.GetChild(i) as RectTransform).anchoredPosition = endValue;
 				continue;
 			}
-			Tweener tweener = (containerBottomLeft.GetChild(i) as RectTransform).DOAnchorPos(endValue, 0.35f).SetEase(Ease.InCubic).SetDelay((float)i * 0.1f);
+			Tweener tweener = (containerBottomLeft.GetChild(i) as RectTransform).DOAnchorPos(endValue, 0.35f).SetEase(Ease.InCubic).SetDelay(i * 0.1f);
 			if (OnComplete != null && i == childCount - 1)
 			{
 				tweener.OnComplete(OnComplete);

@@ -61,20 +61,20 @@ public class CameraShakeFX : BaseCameraFXHandler {
             return;
         }
 
-        float yshake = 0;
+        float noise = 0;
         if (amount > 0)
         {
             // Noise runs on real time, but the decay below uses scaled deltaTime. Slowed time
             // therefore lengthens the shake without slowing the jitter.
             float t = Time.realtimeSinceStartup * perlinTimeScale;
-            yshake = Mathf.PerlinNoise(t, -t);
+            noise = Mathf.PerlinNoise(t, -t);
 
             // Perlin output in 0..1 is remapped to -1..1. Samples at (t,-t) and (-t,t) give two
             // unrelated axes.
-            float xshake = (yshake * 2 - 1) * amount;
-            float yshake2 = (Mathf.PerlinNoise(-t, t) * 2 - 1) * amount;
+            float xshake = (noise * 2 - 1) * amount;
+            float yshake = (Mathf.PerlinNoise(-t, t) * 2 - 1) * amount;
             position += cam.transform.right * xshake * shakeMagnitude;
-            position += cam.transform.up * yshake2 * shakeMagnitude;
+            position += cam.transform.up * yshake * shakeMagnitude;
         }
 
         if(postFX != null)
@@ -87,7 +87,7 @@ public class CameraShakeFX : BaseCameraFXHandler {
             else
             {
                 postFX.enabled = true;
-                var diff = (1 - Mathf.Abs(yshake)) * amount;
+                var diff = (1 - Mathf.Abs(noise)) * amount;
                 // Aberration scales with screen width. At full amount with noise 0 on a 1920-wide
                 // screen: 1920 * 0.1 = 192.
                 postFX.chromaticAberration = diff * (Screen.width * postFXMaxAberration);

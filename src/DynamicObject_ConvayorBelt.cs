@@ -43,10 +43,10 @@ public class DynamicObject_ConvayorBelt : RestorableGameObject {
         Vector3 projSideForce = myVecProjSide.normalized * Mathf.Min(projSideVecMag, targetSideVelocity * Time.fixedDeltaTime) * projSideVecLerp;
 
         float targetForeVelocity = body.mass * forwardSpeed;
-        float targetForeVelocityMag = Vector3.Project(body.velocity, myForward).magnitude;
+        float currentForeVelocityMag = Vector3.Project(body.velocity, myForward).magnitude;
         // Adds at most 1 per step and nothing once forward speed reaches mass × forwardSpeed. The
         // cue ball gets 0.4 of the per-step amount.
-        float finalForeAddVelocity = Mathf.Min(Mathf.Clamp01(targetForeVelocity - targetForeVelocityMag), targetForeVelocity * Time.fixedDeltaTime * cueBallModifier);
+        float finalForeAddVelocity = Mathf.Min(Mathf.Clamp01(targetForeVelocity - currentForeVelocityMag), targetForeVelocity * Time.fixedDeltaTime * cueBallModifier);
         projSideForce += myForward * finalForeAddVelocity;
 
         body.AddForce(projSideForce, ForceMode.VelocityChange);

@@ -124,12 +124,12 @@ public class DynamicObject_DeskFan : RestorableGameObject {
     private void UpdateForces() {
         Vector3 headForward = head.forward;
         Vector3 headPos = head.position;
-        UnityEngine.Rigidbody[] obs = FindObjectsOfType<UnityEngine.Rigidbody>();
-        foreach (var ob in obs) {
-            if (System.Array.IndexOf(forceTags, ob.tag) == -1) {
+        UnityEngine.Rigidbody[] bodies = FindObjectsOfType<UnityEngine.Rigidbody>();
+        foreach (var body in bodies) {
+            if (System.Array.IndexOf(forceTags, body.tag) == -1) {
                 continue;
             }
-            var disVector = ob.transform.position - headPos;
+            var disVector = body.transform.position - headPos;
             var dis = disVector.magnitude;
             if (dis > forceMaxDistance) {
                 continue;
@@ -146,7 +146,7 @@ public class DynamicObject_DeskFan : RestorableGameObject {
             // Scaled by frame time so the push per second does not depend on frame rate.
             var triForce = forcePower * forceDistanceCurve.Evaluate(disLerp) * angLerp * Time.deltaTime;
             // directionalLerp 0 pushes along the head axis; 1 pushes straight away from the head.
-            ob.AddForce(Vector3.Slerp(headForward, disVector.normalized, directionalLerp) * triForce, forceMode);
+            body.AddForce(Vector3.Slerp(headForward, disVector.normalized, directionalLerp) * triForce, forceMode);
         }
     }
 }

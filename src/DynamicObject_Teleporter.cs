@@ -107,8 +107,8 @@ public class DynamicObject_Teleporter : BaseSavableWorldObject
 
         // Turns the layer index into a one-bit mask, e.g. layer 8 becomes 256, so it can be tested
         // against the mask.
-        int layer = 1 << (collider.gameObject.layer);
-        if((layer & mask) == layer)
+        int layerBit = 1 << (collider.gameObject.layer);
+        if((layerBit & mask) == layerBit)
         {
             var body = collider.gameObject.GetComponent<Rigidbody>();
             // A ball already in the map belongs to some teleporter. This keeps the partner from
@@ -118,7 +118,6 @@ public class DynamicObject_Teleporter : BaseSavableWorldObject
                 // Velocity is read before it is zeroed, so the relaunch keeps the entry direction
                 // and speed.
                 Vector3 impulseBeforeSpawn = body.velocity;
-                float impulseMagnitude = impulseBeforeSpawn.magnitude;
                 float animDuration = 0.15f;
                 Vector3 identScale = body.transform.localScale;
                 var destY = body.transform.position.y;
@@ -169,20 +168,20 @@ public class DynamicObject_Teleporter : BaseSavableWorldObject
         }
     }
 
-    void TeleportTransform(Transform transform, float destinationY)
+    void TeleportTransform(Transform ballTransform, float destinationY)
     {
         var teleporter = FindDestinationTeleporter();
         if(teleporter != null)
         {
             // Keeps the ball's height relative to the teleporter base. Source at y 0, partner at y
             // 2, ball at 0.5: the ball spawns at 2.5.
-            float yOffset = teleporter.transform.position.y - base.transform.position.y;
-            transform.position = teleporter.GetLocalSpawnPoint(destinationY + yOffset);
+            float yOffset = teleporter.transform.position.y - transform.position.y;
+            ballTransform.position = teleporter.GetLocalSpawnPoint(destinationY + yOffset);
             teleporter.SpawnParticles();
         }
         else
         {
-            transform.position = GetLocalSpawnPoint(destinationY);
+            ballTransform.position = GetLocalSpawnPoint(destinationY);
         }
         
     }
@@ -207,11 +206,11 @@ public class DynamicObject_Teleporter : BaseSavableWorldObject
         }
 
         var list = FindObjectsOfType<DynamicObject_Teleporter>();
-        var other = Array.Find<DynamicObject_Teleporter>(list, (item) => { return item.resourceType == target; });
+        var other = Array.Find(list, (item) => { return item.resourceType == target; });
         if(other == null)
         {
             Debug.Log("Teleporter " + target + " Not found! Picking default from list: " + list.Length);
-            other = Array.Find<DynamicObject_Teleporter>(list, (item) => { return item != this; });
+            other = Array.Find(list, (item) => { return item != this; });
         }
         return other;        
     }

@@ -156,14 +156,14 @@ public class PickupWorldObject : GameEventListener, ITransitionEventListener
         if(this.transform.position.y >= 0.8)
         {
             var pockets = FindObjectsOfType<PocketEnterBallTrigger>();
-            var local = this.transform.position;
+            var starPos = this.transform.position;
             float maxSqrDist = 0.2f * 0.2f;
-            foreach (var item in pockets)
+            foreach (var pocket in pockets)
             {
-                float sqrDist = (item.transform.position - local).sqrMagnitude;
+                float sqrDist = (pocket.transform.position - starPos).sqrMagnitude;
                 if(sqrDist < maxSqrDist)
                 {
-                    this.linkedPocket = item.gameObject;
+                    this.linkedPocket = pocket.gameObject;
                     break;
                 }                
             }

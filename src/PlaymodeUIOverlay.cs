@@ -118,12 +118,12 @@ public class PlaymodeUIOverlay : GameEventListener, ITransitionEventListener {
     void EnableNextButton() {
         SetRewindButtonMaterial(false);
 
-        bool totalStar = puzzleData.StarSilver1 || puzzleData.StarSilver2 || puzzleData.StarGold;
-        UpdateIconSprites(totalStar, true);
+        bool anyStar = puzzleData.StarSilver1 || puzzleData.StarSilver2 || puzzleData.StarGold;
+        UpdateIconSprites(anyStar, true);
 
         // With no star earned and a single round, the next button stays inactive and only rewind
         // is offered.
-        if (totalStar || puzzleData.Rounds > 1) {
+        if (anyStar || puzzleData.Rounds > 1) {
             //normal enable route with anims
             btnNextInactiveRect.DOScale(0.0f, 0.35f).SetDelay(0.2f);
 

@@ -12,7 +12,7 @@ public class PocketEnterBallTrigger : GameEventListener
     Vector3 exitTarget;
     List<Tween> tweens = new List<Tween>();
 
-    GameObject delayedSender;
+    GameObject delayedCueBall;
 
 
     void Start()
@@ -43,16 +43,16 @@ public class PocketEnterBallTrigger : GameEventListener
         HandleEvent(collider.gameObject);
     }
 
-    void HandleEvent(GameObject sender)
+    void HandleEvent(GameObject enteringObject)
     {
-        bool isCueBall = sender.CompareTag("CueBall");
-        bool isPoolBall = sender.CompareTag("PoolBall");
+        bool isCueBall = enteringObject.CompareTag("CueBall");
+        bool isPoolBall = enteringObject.CompareTag("PoolBall");
         bool isAnyBall = isCueBall || isPoolBall;
 
 
         if(isAnyBall)
         {
-            var body = sender.GetComponent<Rigidbody>();
+            var body = enteringObject.GetComponent<Rigidbody>();
             if(body != null)
             {
                 // Speed is read before the body is zeroed, because it sets the pull duration.
@@ -73,14 +73,14 @@ public class PocketEnterBallTrigger : GameEventListener
                     {
                         // The cue ball penalty fires 0.25 s later. Restarting the coroutine means
                         // only the last pocketing gets reported.
-                        delayedSender = sender;
+                        delayedCueBall = enteringObject;
                         // Stopping a coroutine by name works only because it was started by name.
                         StopCoroutine("FireEventDelayed");
                         StartCoroutine("FireEventDelayed");
                     }
                     else
                     {
-                        GameEventDispatcher.DispatchWorldObjectEvent(GameWorldEventType.PocketEnterBall, this, sender, null);
+                        GameEventDispatcher.DispatchWorldObjectEvent(GameWorldEventType.PocketEnterBall, this, enteringObject, null);
                     }
 
                 }));
@@ -89,7 +89,7 @@ public class PocketEnterBallTrigger : GameEventListener
         else
         {
             // eat consumables and other objects;
-            GameEventDispatcher.DispatchWorldObjectEvent(GameWorldEventType.PocketEnterObject, this, sender, null);
+            GameEventDispatcher.DispatchWorldObjectEvent(GameWorldEventType.PocketEnterObject, this, enteringObject, null);
         }
 
     }
@@ -97,7 +97,7 @@ public class PocketEnterBallTrigger : GameEventListener
     IEnumerator FireEventDelayed()
     {
         yield return new WaitForSeconds(0.25f);
-        GameEventDispatcher.DispatchWorldObjectEvent(GameWorldEventType.PenatlyCueballPocketTriggerd, this, delayedSender, null);
+        GameEventDispatcher.DispatchWorldObjectEvent(GameWorldEventType.PenatlyCueballPocketTriggerd, this, delayedCueBall, null);
         yield break;
     }
 

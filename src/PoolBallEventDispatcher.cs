@@ -47,17 +47,17 @@ public class PoolBallEventDispatcher : MonoBehaviour
 
     void OnCollisionEnter(Collision collision)
     {
-        bool isBall = collision.gameObject.CompareTag("PoolBall");
-        bool isCueBall = collision.gameObject.CompareTag("CueBall");
-        if(isBall || isCueBall)
+        bool otherIsPoolBall = collision.gameObject.CompareTag("PoolBall");
+        bool otherIsCueBall = collision.gameObject.CompareTag("CueBall");
+        if(otherIsPoolBall || otherIsCueBall)
         {            
             // The cue ball reports any ball contact as CueBallHitByBall. A pool ball picks its
             // event from the other ball's tag.
-            if(this.isCueBall)
+            if(isCueBall)
             {
                 GameEventDispatcher.DispatchWorldObjectEvent(GameWorldEventType.CueBallHitByBall, this, collision.gameObject, collision);
             }
-            else if(isBall)
+            else if(otherIsPoolBall)
             {
                 GameEventDispatcher.DispatchWorldObjectEvent(GameWorldEventType.PoolBallHitByBall, this, collision.gameObject, collision);
             }

@@ -246,12 +246,11 @@ public class RiggedReflection : GameEventListener {
             return;
         }
 
-        Vector3 targetPosition;
         if (activeContacts <= 1) {
             // Moves the ball as far along the reflection as it had already travelled past the
             // entry point. previousPos is set too, so LateUpdate does not read the teleport as
             // velocity.
-            previousPos = myTransform.position = targetPosition = info.EnterHitPoint + info.Reflection * distToHitPos;
+            previousPos = myTransform.position = info.EnterHitPoint + info.Reflection * distToHitPos;
         } else {
             Log("Skip repositioning: to many contacts: " + activeContacts);
         }
@@ -285,7 +284,7 @@ public class RiggedReflection : GameEventListener {
         float bounciness = Mathf.Clamp01(Vector3.Dot(info.Reflection, Vector3.up) * 1.5f - 0.25f);
         Vector3 reflVelocity = info.Reflection * (speed * (1f - energyLoss) * bounceMultiplier);
         myBody.angularVelocity *= bounciness * bounceMultiplier  * 1f; //account for later coll
-        myBody.velocity = targetPosition = currentVelocity = Vector3.Lerp(reflVelocity, myBody.velocity, bounciness);
+        myBody.velocity = currentVelocity = Vector3.Lerp(reflVelocity, myBody.velocity, bounciness);
     }
 
     int GetActiveContactCount() {
@@ -315,21 +314,21 @@ public class RiggedReflection : GameEventListener {
 
     bool CheckLayerMaskAndTag(int layer, string tag) {
         // The layer must be in mask and the tag must not be listed in cullingTags.
-        int goL = 1 << layer;
-        return ((goL & mask) == goL && Array.IndexOf(cullingTags, tag) == -1);
+        int layerBit = 1 << layer;
+        return ((layerBit & mask) == layerBit && Array.IndexOf(cullingTags, tag) == -1);
     }
 
     float GetAVBounciness(Collision collision) {
         if (myPhysicsMaterial == null || collision == null)
             return 1.0f;
 
-        PhysicMaterial mat2 = collision.collider.sharedMaterial;
-        if (mat2 == null)
-            mat2 = collision.collider.material;
-        if (mat2 == null)
+        PhysicMaterial otherMaterial = collision.collider.sharedMaterial;
+        if (otherMaterial == null)
+            otherMaterial = collision.collider.material;
+        if (otherMaterial == null)
             return 1.0f;
 
-        return (myPhysicsMaterial.bounciness + mat2.bounciness) / 2f;
+        return (myPhysicsMaterial.bounciness + otherMaterial.bounciness) / 2f;
     }
 
     void Log(string str) {

@@ -128,13 +128,12 @@ public class ShotIndicator : MonoBehaviour, ITransitionEventListener
         Vector3 farAway = new Vector3(lengthCap, transform.position.y, 0f);
 
         // - compensate for the radius of the cueball and move it in direction of the cue, this way we replace the old raytrace to mouse position
-        Vector3 sphereCastStart = cueBall.transform.position;
-        Vector3 compensatedCueBallPos = sphereCastStart;
+        Vector3 cueBallPos = cueBall.transform.position;
         // Angle 0 points along +z and 90 along +x.
         Vector3 cueDir = new Vector3(Mathf.Sin(rad), 0f, Mathf.Cos(rad)).normalized;
-        Vector3 firstRaycastStart = compensatedCueBallPos + cueDir * 0.0285f;
+        Vector3 firstRaycastStart = cueBallPos + cueDir * 0.0285f;
         firstRaycastStart.y = 0.7935f;
-        circleStart.position = sphereCastStart;
+        circleStart.position = cueBallPos;
 
         RaycastHit hitInfo;
         Vector3 mainConnectOrigin = farAway;
@@ -274,14 +273,14 @@ public class ShotIndicator : MonoBehaviour, ITransitionEventListener
         int layerMaskInt = (int)layerMask;
         for (int i = 0; i < multiHitInfo.Length; i++)
         {
-            RaycastHit thitInfo = multiHitInfo[i];
+            RaycastHit candidate = multiHitInfo[i];
             // Triggers never stop the path.
-            if (thitInfo.collider.isTrigger)
+            if (candidate.collider.isTrigger)
             {
                 continue;
             }
 
-            int hitLayerMask = 1 << thitInfo.collider.gameObject.layer;
+            int hitLayerMask = 1 << candidate.collider.gameObject.layer;
             // resolve the closest hit from the ones of interest
             if ((layerMaskInt & hitLayerMask) != hitLayerMask)
             {
@@ -289,15 +288,15 @@ public class ShotIndicator : MonoBehaviour, ITransitionEventListener
             }
 
             // The cue ball's own collider is skipped.
-            if (thitInfo.collider == cueCollider)
+            if (candidate.collider == cueCollider)
             {
                 continue;
             }
 
             // Looked up on the hit collider or its parents; null for ordinary hits.
-            teleporter = thitInfo.collider.gameObject.GetComponentInParent<DynamicObject_Teleporter>();
+            teleporter = candidate.collider.gameObject.GetComponentInParent<DynamicObject_Teleporter>();
 
-            hitInfo = thitInfo;
+            hitInfo = candidate;
             return true;
         }
 

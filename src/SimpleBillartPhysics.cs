@@ -48,22 +48,22 @@ public class SimpleBillartPhysics : MonoBehaviour {
             if (Physics.SphereCast(sweepStart, radius, collVector, out coll, deltaDist, mask)) {
                 //if hit object == same object type: transfer velocity
                 float origVel = speed * damp, defVel = origVel;
-                SimpleBillartPhysics hit = coll.collider.GetComponent<SimpleBillartPhysics>();
-                if (hit != null) {
+                SimpleBillartPhysics otherPhysics = coll.collider.GetComponent<SimpleBillartPhysics>();
+                if (otherPhysics != null) {
                     // Head-on (angle 0) gives 0.05, so fact becomes 0.95 and 95% of the damped
                     // speed goes to the other ball.
                     float fact = bounce + Mathf.Clamp01(Vector3.Angle(-collVector, coll.normal) / 90.0f) * (1 - bounce);
                     fact = 1.0f - fact;
 
-                    Rigidbody otherBody = hit.GetRigidBody();
+                    Rigidbody otherBody = otherPhysics.GetRigidBody();
 
-                    Vector3 thisDir = otherBody.velocity;
+                    Vector3 otherVelocity = otherBody.velocity;
                     float applyVel = origVel * fact;
                     defVel = origVel * (1 - fact);
 
                     otherBody.velocity = Vector3.zero;
                     otherBody.angularVelocity = Vector3.zero;
-                    otherBody.AddForce(thisDir - (coll.normal * applyVel), ForceMode.VelocityChange);
+                    otherBody.AddForce(otherVelocity - (coll.normal * applyVel), ForceMode.VelocityChange);
                 }
 
                 Vector3 reflection = Vector3.Reflect(collVector, coll.normal).normalized;
